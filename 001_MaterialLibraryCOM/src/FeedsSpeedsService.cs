@@ -314,7 +314,7 @@ namespace MaterialLibraryCOM
 
         public MaterialSpeedFeedOpData[] GetFeedsSpeeds(long materialID, long toolNameID, long materialDutyID, long operationID)
         {
-            return GetSpeedFeedsByRange(materialID, toolNameID, materialDutyID, operationID, 0, "", "");
+            return GetSpeedFeedsByRange(materialID, materialDutyID, operationID, toolNameID, 0, "", "");
         }
         
         /// <summary>

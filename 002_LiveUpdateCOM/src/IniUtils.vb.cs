@@ -70,7 +70,7 @@ namespace LiveUpdateCOM
 
         public static void SetINIDate(string FileName, string SectionName, string sKeyName, DateTime KeyValue, bool VerifyFlag = false)
         {
-            SetINIString(FileName, SectionName, sKeyName, KeyValue.ToString("MMM-dd-yyyy hh:mm:ss"), VerifyFlag);
+            SetINIString(FileName, SectionName, sKeyName, KeyValue.ToString("MMM-dd-yyyy HH:mm:ss"), VerifyFlag);
         }
 
 
@@ -99,7 +99,7 @@ namespace LiveUpdateCOM
 
         public static void TrySetINIDate(string FileName, string SectionName, string sKeyName, DateTime KeyValue, bool VerifyFlag = false)
         {
-            TrySetINIString(FileName, SectionName, sKeyName, KeyValue.ToString("MMM-dd-yyyy hh:mm:ss"), VerifyFlag);
+            TrySetINIString(FileName, SectionName, sKeyName, KeyValue.ToString("MMM-dd-yyyy HH:mm:ss"), VerifyFlag);
         }
     }
 }

@@ -220,7 +220,7 @@ namespace LiveUpdateCOM
 
     private UpdateType GetSpecialFile(string FileName)
     {
-      for (int I = 1, loopTo = SpecialFiles.Length; I < loopTo; I++)
+      for (int I = 0, loopTo = SpecialFiles.Length; I < loopTo; I++)
       {
         if (SpecialFiles[I].name_Renamed.ToLower() == FileName.ToLower())
         {

@@ -17,6 +17,15 @@ namespace MaterialLibraryCOM.Handlers
 	class MaterialHandler
 	{
 		/// <summary>
+		/// The ValueTypeIDs of tblMaterialValue that the upgrade seeds and the import writes.
+		/// </summary>
+		public enum ScrapValueTypes
+		{
+			ScrapValue = 1,
+			AverageCost = 2
+		}
+
+		/// <summary>
 		/// Keys are lower-cased names, so lookups through the cache ignore letter case while the
 		/// SQL lookup compares the name as stored.
 		/// </summary>
