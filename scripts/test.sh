@@ -11,4 +11,5 @@ export STUB_ROOT="$PWD/.work/stub-files"
 rm -rf "$STUB_ROOT" && mkdir -p "$STUB_ROOT"
 source scripts/start-stub.sh "$STUB_ROOT"
 
-MONO_IOMAP=all xvfb-run -a dotnet test Libraries.slnx --no-build
+# A test that hangs (a message box nobody closes) ends the run instead of waiting for ever.
+MONO_IOMAP=all xvfb-run -a dotnet test Libraries.slnx --no-build --blame-hang-timeout 5m --blame-hang-dump-type none
