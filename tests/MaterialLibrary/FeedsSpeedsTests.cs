@@ -22,6 +22,13 @@ namespace LibraryTests.MaterialLibrary
                        (1, 2, 2, 9, 0.5, '0.5', 0.75, 250, 0.002, 5),
                        (1, 2, 2, 9, 1.0, '1', 0.5, 220, 0.003, 6);";
 
+        /// <summary>
+        /// The material named 1212, which new materials copy when there is nothing better.
+        /// </summary>
+        private const string Blank1212 = @"
+            INSERT INTO tblMaterial (MaterialID, CommonName, MaterialClassID, MaterialDutyID, MATINDEX) VALUES (5, '1212', 3, 1, 50);
+            INSERT INTO tblMaterialSF (MaterialID, ToolNameID, MachineDutyID, OpID, Measure1, Measure2, Measure3, Measure4) VALUES (5, 1, 1, 1, 1, 100, 0.01, 1);";
+
         private static List<string> Measures(long materialID)
         {
             return TestDatabase.Rows("SELECT OpID, ROUND(Measure1, 6), ROUND(Measure2, 6), ROUND(Measure3, 6), ROUND(Measure4, 6) FROM tblMaterialSF WHERE MaterialID = "
@@ -43,8 +50,7 @@ namespace LibraryTests.MaterialLibrary
             Assert.Equal(new[] { "1|0.5|330|0.004|1.2", "1|1|385|0.008|2.4", "1|2|440|0.012|3.6", "9|0.5|220|0.002|8", "9|1|242|0.006|12", "9|1.5|275|0.004|10" }, Measures(2));
 
             // Action 3: from the material named 1212.
-            TestDatabase.Run(@"INSERT INTO tblMaterial (MaterialID, CommonName, MaterialClassID, MaterialDutyID, MATINDEX) VALUES (5, '1212', 1, 1, 50);
-                INSERT INTO tblMaterialSF (MaterialID, ToolNameID, MachineDutyID, OpID, Measure1, Measure2, Measure3, Measure4) VALUES (5, 1, 1, 1, 1, 100, 0.01, 1)");
+            TestDatabase.Run(Blank1212);
             MaterialService.PopulateNewMaterialFeedsSpeeds(3, 3, 0, 0, 1, 1);
             Assert.Equal(new[] { "1|1|100|0.01|1" }, Measures(3));
         }
@@ -60,8 +66,7 @@ namespace LibraryTests.MaterialLibrary
             MaterialService.PopulateNewMaterialFeedsSpeeds(2, 2, 0, 3, 1, 1);
             Assert.Equal(copied, Measures(2));
 
-            TestDatabase.Run(@"INSERT INTO tblMaterial (MaterialID, CommonName, MaterialClassID, MaterialDutyID, MATINDEX) VALUES (5, '1212', 3, 1, 50);
-                INSERT INTO tblMaterialSF (MaterialID, ToolNameID, MachineDutyID, OpID, Measure1, Measure2, Measure3, Measure4) VALUES (5, 1, 1, 1, 1, 100, 0.01, 1)");
+            TestDatabase.Run(Blank1212);
             MaterialService.PopulateNewMaterialFeedsSpeeds(2, 2, 0, 3, 2, 3);
             Assert.Equal(new[] { "1|3|200|0.03|3" }, Measures(2));
         }
