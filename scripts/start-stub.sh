@@ -11,4 +11,9 @@ for _ in $(seq 50); do
     sleep 0.2
 done
 STUB_PORT="$(head -n 1 .work/stub.out)"
+if [ -z "$STUB_PORT" ]; then
+    echo "The stand-in for the maker's servers did not start:" >&2
+    cat .work/stub.log >&2
+    exit 1
+fi
 export STUB_PORT
