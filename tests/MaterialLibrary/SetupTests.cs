@@ -87,7 +87,6 @@ namespace LibraryTests.MaterialLibrary
             {
                 var caller = (LaterCaller)later.CreateInstanceAndUnwrap(typeof(LaterCaller).Assembly.FullName, typeof(LaterCaller).FullName);
                 Assert.Equal(3, caller.ActiveMaterialsCount());
-                File.Delete(savedDatabaseSettings);
             }
             finally
             {
