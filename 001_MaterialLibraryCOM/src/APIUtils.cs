@@ -516,8 +516,9 @@ namespace MaterialLibraryCOM
         {
             MessageBox.Show("You do not have sufficient permissions to read or write to \"" + matLibConfigPath + "\". " +
                             "Please contact your system administrator or verify that you have read and write access to the file and directory.");
-            // Exits with code 0, which also ends any host process that has loaded this component.
-            System.Environment.Exit(0);
+            // Exits with code 1, a failure, which also ends any host process that has loaded this
+            // component.
+            System.Environment.Exit(1);
         }
 
         #endregion

@@ -424,6 +424,7 @@ namespace MaterialLibraryCOM
             double i = 1;
             double tableCount = dsMaterial.Tables["import"].Rows.Count;
             string previousMaterialName = "";
+            string failedMaterialName = null;
 
             DbTransaction dataTransaction = conn.BeginTransaction();
             
@@ -458,12 +459,26 @@ namespace MaterialLibraryCOM
 
                     // A change of material commits everything imported so far and opens a new
                     // transaction, so materials already done stay in the database if a later row
-                    // fails.
+                    // fails. A material with a failed row is rolled back whole and stays staged.
                     if (name1 != previousMaterialName)
                     {
+                        if (previousMaterialName == failedMaterialName)
+                        {
+                            dataTransaction.Rollback();
+                            // New handlers, so no cache keeps an ID that the rollback removed.
+                            matHandler = new MaterialHandler(conn, suppressEvent);
+                            opHandler = new OperationHandler(conn, suppressEvent);
+                            toolHandler = new ToolHandler(conn, suppressEvent);
+                            materialDutyHandler = new MaterialDutyHandler(conn, suppressEvent);
+                            if (dutyTranslator != null) materialDutyHandler.AddTranslationKeys(dutyTranslator);
+                            if (toolTranslator != null) toolHandler.AddTranslationKeys(toolTranslator);
+                        }
+                        else
+                        {
+                            // Commit the old transaction around every material change so the data is  usable.
+                            dataTransaction.Commit();
+                        }
                         previousMaterialName = name1;
-                        // Commit the old transaction around every material change so the data is  usable.
-                        dataTransaction.Commit();
 
                         // Restart the transaction around every material change so the data is  usable.
                         dataTransaction.Dispose();
@@ -639,18 +654,21 @@ namespace MaterialLibraryCOM
                 {
                     Console.WriteLine(ex);
                     exList.Add(ex);
+                    failedMaterialName = row.Field<string>("Name1");
                 }
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex);
                     exList.Add(ex);
+                    failedMaterialName = row.Field<string>("Name1");
                 }
 
                 i++;
             }
-            // Commits the last material's rows.
-            dataTransaction.Commit();
+            // Commits the last material's rows, or rolls them back after a failed row.
+            if (previousMaterialName == failedMaterialName) dataTransaction.Rollback(); else dataTransaction.Commit();
             dataTransaction.Dispose();
+            deleteCmd.Dispose();
 
             return exList;
         }

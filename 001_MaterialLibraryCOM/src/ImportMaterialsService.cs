@@ -297,6 +297,7 @@ namespace MaterialLibraryCOM
             // fills the output pipe.
             string output = converterProcess.StandardOutput.ReadToEnd();
             converterProcess.WaitForExit();
+            converterProcess.Dispose();
 
             // if there is anything in stdout then throw exception because something happened.
             if (!string.IsNullOrWhiteSpace(output)) { throw new ArgumentException("Failed to convert database from previous version."); }
@@ -441,15 +442,15 @@ namespace MaterialLibraryCOM
         }
 
         /// <summary>
-        /// Each value is prefixed with a pipe: {1.5, 2} gives "|1.5|2". An empty array gives an
-        /// empty string, not null.
+        /// Each value is prefixed with a pipe and written in the invariant culture, as the import
+        /// reads it back: {1.5, 2} gives "|1.5|2". An empty array gives an empty string, not null.
         /// </summary>
         private static String MergeSFData(float[] data)
         {
             String mergedData = "";
             foreach (float item in data)
             {
-                mergedData += "|" + item.ToString();
+                mergedData += "|" + item.ToString(CultureInfo.InvariantCulture);
             }
             return mergedData;
         }

@@ -414,8 +414,8 @@ namespace MaterialLibraryCOM
         }
 
         /// <summary>
-        /// An existing row whose first measure is zero is deleted and then still updated; a new row
-        /// with zero is never created.
+        /// An existing row whose first measure is zero is deleted; a new row with zero is never
+        /// created.
         /// </summary>
         public void EditSFRow(Models.SpeedFeed measure)
         {
@@ -424,6 +424,7 @@ namespace MaterialLibraryCOM
                 if (measure.Measure1 == 0.0)
                 {
                     sfHandler.Delete(measure.SpeedFeedID);
+                    return;
                 }
 
                 sfHandler.Update(measure);

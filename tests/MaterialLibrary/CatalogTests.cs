@@ -62,6 +62,12 @@ namespace LibraryTests.MaterialLibrary
             Assert.Equal(4, service.GetNumberColumns(1));
             Assert.Equal(0, service.GetNumberColumns(99));
 
+            // Without the lookup table the handler asks the database.
+            var handler = new MaterialLibraryCOM.Handlers.OperationHandler(MaterialLibraryCOM.Handlers.ConnectionHandler.GetConnection());
+            Assert.Equal(1, handler.GetIDByOrigID(11));
+            Assert.Equal(4, handler.GetNumberColumns(1));
+            Assert.Equal(10, handler.GetOrCreateByOriginalOpID(12));
+
             MaterialSpeedFeedOpLabel labels = service.GetMaterialSFOpLabels(1);
             Assert.Equal(new[] { "Diameter 9", "Speed 2", "Feed 3", "Feed rate 7" },
                 new[] { labels.Label1 + " " + labels.Label1UnitID, labels.Label2 + " " + labels.Label2UnitID, labels.Label3 + " " + labels.Label3UnitID, labels.Label4 + " " + labels.Label4UnitID });

@@ -168,6 +168,10 @@ namespace LibraryTests.MaterialLibrary
             // Speed units (2) take the first percentage, the other units above 2 the second.
             MaterialFeedSpeedService.UpdateSpeedFeedGlobally(1, 2, 2, 9, 1.1, 2);
             Assert.Equal(new[] { "9|0.5|220|0.002|8", "9|1|242|0.006|12", "9|1.5|275|0.004|10" }, Measures(1).Where(m => m.StartsWith("9|")));
+
+            // A row added after the copies gets an ID of its own.
+            service.EditSFRow(new SpeedFeed { MaterialID = 1, ToolNameID = 2, MachineDutyID = 2, OpID = 9, RangeMeasure = 1.0, Measure1 = 2, Measure2 = 260 });
+            Assert.Equal(2, TestDatabase.Count("SELECT COUNT(*) FROM tblMaterialSF WHERE OpID = 9 AND RangeMeasure = 1"));
         }
 
         [Fact]

@@ -78,12 +78,18 @@ namespace LibraryTests.MaterialLibrary
         public void ImportSFData_KeepsARowThatFailsAndReportsItsError()
         {
             TestDatabase.Create(TestDatabase.Shop + Staged + @"
-                (60, 'HSS', 11, 1, '|0.25|0.5', '', '|300|0.002', '8620', '', '', '', 0, 0, 0, 0, 0, 'Light duty', '', NULL, NULL, NULL, NULL, NULL);");
+                (60, 'HSS', 5, 1, '|0.25', '', '|100|0.001|0.1', '8620', '', '', '', 0, 0, 0, 0, 0, 'Extra duty', '', NULL, NULL, NULL, NULL, NULL),
+                (60, 'HSS', 11, 1, '|0.25|0.5', '', '|300|0.002', '8620', '', '', '', 0, 0, 0, 0, 0, 'Extra duty', '', NULL, NULL, NULL, NULL, NULL),
+                (70, 'HSS', 11, 1, '|0.5', '', '|350|0.003|1.05', '9310', '', '', '', 0, 0, 0, 0, 0, 'Extra duty', '', NULL, NULL, NULL, NULL, NULL);");
 
             var errors = FeedsSpeedsService.importSFData(null, false);
 
             Assert.IsType<IndexOutOfRangeException>(Assert.Single(errors));
-            Assert.Equal(1, ImportMaterialsService.MaterialToImportCount());
+            // The material of the failed row is rolled back whole and stays staged; the next one
+            // makes the rolled-back duty again.
+            Assert.Equal(0, new MaterialService().GetMaterialIDByCommonName("8620"));
+            Assert.Equal(2, ImportMaterialsService.MaterialToImportCount());
+            Assert.Equal(new[] { "9310|Extra duty" }, TestDatabase.Rows("SELECT CommonName, DutyName FROM tblMaterial M INNER JOIN tblMaterialDuty D ON D.MaterialDutyID = M.MaterialDutyID WHERE MATINDEX = 70"));
             ImportMaterialsService.DeletePreviousImportData();
             Assert.Equal(0, ImportMaterialsService.MaterialToImportCount());
         }

@@ -50,6 +50,25 @@ namespace LibraryTests.MaterialLibrary
         }
 
         [Fact]
+        public void Initialize_WithCheckUpgrade_MovesTheAxialRowsOfA12DatabaseToTheirDefinitions()
+        {
+            TestDatabase.Create(Version15.Replace("VALUES (1.5)", "VALUES (1.2)").Replace(", 'EMillRatios' text", "") + @"
+                CREATE TABLE 'tblMaterialArchive'('ClassName' TEXT, 'ClassIndex' integer);
+                CREATE TABLE 'tblMaterialSFOpTool'('OpID' integer, 'ToolNameID' integer);
+                CREATE TABLE 'tblMaterialSFOpLabel'('OpID' integer, 'Label1' TEXT);
+                CREATE TABLE 'tblMaterialSF'('SpeedFeedID' integer PRIMARY KEY, 'MaterialID' integer, 'ToolNameID' integer, 'MachineDutyID' integer, 'OpID' integer);
+                INSERT INTO tblMaterialSF (MaterialID, ToolNameID, MachineDutyID, OpID) VALUES (1, 1, 2, 9), (1, 1, 2, 9), (3, 1, 2, 9);
+                CREATE TABLE 'tblMaterialSFDefinition'('DefinitionID' integer PRIMARY KEY, 'MaterialID' integer, 'ToolNameID' integer, 'MaterialDutyID' integer, 'OpID' integer);
+                INSERT INTO tblMaterialSFDefinition VALUES (7, 1, 1, 2, 9), (8, 3, 1, 2, 9);
+                CREATE TABLE 'tblMaterialSFAxial'('DefinitionID' integer, 'AxialPercentBuried' float, 'FeedRatePercent' float);
+                INSERT INTO tblMaterialSFAxial VALUES (7, 50, 80), (8, 100, 60);", checkUpgrade: true, shipped: false);
+
+            Assert.Equal(1.6, (double)TestDatabase.Scalar("SELECT v FROM tblDBVersion"));
+            Assert.Equal(new[] { "1|1|2|9|50|80", "3|1|2|9|100|60" },
+                TestDatabase.Rows("SELECT MaterialID, ToolNameID, MachineDutyID, OpID, AxialPercentBuried, FeedRatePercent FROM tblSFAxial ORDER BY MaterialID"));
+        }
+
+        [Fact]
         public void Initialize_WithoutCheckUpgrade_LeavesTheDatabaseAlone()
         {
             TestDatabase.Create(Version15, shipped: false);

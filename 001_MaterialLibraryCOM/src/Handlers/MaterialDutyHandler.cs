@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Linq;
 using SharedStructures;
 
 namespace MaterialLibraryCOM.Handlers {
@@ -167,6 +168,13 @@ namespace MaterialLibraryCOM.Handlers {
 		public void Delete(long MachineDutyID) {
 			Database.executeSQL(string.Format(@"DELETE FROM tblMaterialDuty
 			WHERE MaterialDutyID = {0}", MachineDutyID), false);
+
+			if (useLookupTable) {
+				// The cached names of the deleted duty go too, so GetOrCreate makes it again.
+				foreach (var pair in IDs.Where(p => p.Value == MachineDutyID).ToList()) {
+					IDs.Remove(pair.Key);
+				}
+			}
 		}
 
 		/// <summary>

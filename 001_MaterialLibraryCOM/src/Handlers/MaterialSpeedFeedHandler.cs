@@ -233,12 +233,12 @@ namespace MaterialLibraryCOM.Handlers {
         }
 
         /// <summary>
-        /// The ID comes from this instance's counter, which was seeded from MAX(SpeedFeedID) at
-        /// construction. Rows inserted by other means after that are not seen by the counter.
+        /// SpeedFeedID is left for the database to assign, as in Duplicate, so rows inserted by
+        /// other means after construction are never given the same ID.
         /// </summary>
         public void Create(long MaterialID, long ToolNameID, long MachineDutyID, long OpID, double RangeMeasure, string RangeTitle, long RangeUnitID,  double Measure1, double Measure2, double Measure3, double Measure4, long MeasureLabel1, long MeasureLabel2, long MeasureLabel3, long MeasureLabel4) {
        
-            paramID.Value = ++currentID;
+            paramID.Value = DBNull.Value;
             paramMaterialID.Value = MaterialID;
             paramToolNameID.Value = ToolNameID;
             paramMachineDutyID.Value = MachineDutyID;

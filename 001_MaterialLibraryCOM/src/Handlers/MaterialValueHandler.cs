@@ -149,12 +149,12 @@ namespace MaterialLibraryCOM.Handlers
 			command = connection.CreateCommand();
 
 			command.CommandText = @"INSERT INTO tblMaterialValue
-				    (MaterialID, ValueTypeID, Value, modify_ts)
+				    (MaterialValueID, MaterialID, ValueTypeID, Value, modify_ts)
 			        VALUES
-				    (@MaterialID, @ValueTypeID, @Value, @modify_ts)";
+				    (@MaterialValueID, @MaterialID, @ValueTypeID, @Value, @modify_ts)";
 
 			paramID = command.CreateParameter();
-			paramID.ParameterName = "@MaterialID";
+			paramID.ParameterName = "@MaterialValueID";
 			command.Parameters.Add(paramID);
 
 			paramMaterialID = command.CreateParameter();

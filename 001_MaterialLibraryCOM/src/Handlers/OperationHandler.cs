@@ -14,7 +14,7 @@ namespace MaterialLibraryCOM.Handlers
     {
         /// <summary>
         /// Filled only by PopulateDictionary. If the handler is built without the lookup table,
-        /// this stays null, and GetIDByOrigID, GetName and Create dereference it.
+        /// this stays null, and GetIDByOrigID, GetName and Create go to the database alone.
         /// </summary>
         private Dictionary<long, Tuple<long, string>> origIDs;
         private Dictionary<long, Tuple<long, string>> IDs;
@@ -36,8 +36,8 @@ namespace MaterialLibraryCOM.Handlers
         {
             this.useLookupTable = useLookupTable;
 
-            // The dictionaries must be loaded before any lookup, because the lookup methods read
-            // origIDs and OpRanges without a null check.
+            // Without the lookup table the dictionaries stay null and every lookup queries the
+            // database.
             if(useLookupTable)
             {
                 PopulateDictionary();
@@ -66,7 +66,7 @@ namespace MaterialLibraryCOM.Handlers
         /// </summary>
         public long GetIDByOrigID(long OpOrigID)
         {
-            if (origIDs.TryGetValue(OpOrigID, out Tuple<long, string> op))
+            if (origIDs != null && origIDs.TryGetValue(OpOrigID, out Tuple<long, string> op))
                 return op.Item1;
 
             // The ID is a long and is formatted straight into the SQL, so no quoting is needed.
@@ -78,7 +78,7 @@ namespace MaterialLibraryCOM.Handlers
         /// </summary>
         public string GetName(long OpOrigID)
         {
-            if (origIDs.TryGetValue(OpOrigID, out Tuple<long, string> op))
+            if (origIDs != null && origIDs.TryGetValue(OpOrigID, out Tuple<long, string> op))
                 return op.Item2;
 
             return SharedStructures.Database.getSingleDBValue(string.Format("SELECT OpName FROM tblMaterialSFOp WHERE OpOrigID = {0}", OpOrigID), "");
@@ -100,7 +100,7 @@ namespace MaterialLibraryCOM.Handlers
         /// </summary>
         public long GetNumberColumns(long OpID)
         {
-            if (OpRanges.TryGetValue(OpID, out long cols))
+            if (OpRanges != null && OpRanges.TryGetValue(OpID, out long cols))
                 return cols;
             return long.Parse(SharedStructures.Database.getSingleDBValue(string.Format("SELECT RangeCols FROM tblMaterialSFOp WHERE OpID = '{0}'", OpID), "0"));
         }
@@ -115,7 +115,7 @@ namespace MaterialLibraryCOM.Handlers
             paramCreateOpOrigID.Value = origOpID;
             createCommand.ExecuteNonQuery();
             // The cached name matches the fixed OpName written by the insert command.
-            origIDs.Add(origOpID, new Tuple<long, string>(currentID, "Imported from MSE Previous Version"));
+            origIDs?.Add(origOpID, new Tuple<long, string>(currentID, "Imported from MSE Previous Version"));
             return currentID;
         }
 

@@ -101,11 +101,11 @@ namespace MaterialLibraryCOM.Models
         }
 
         /// <summary>
-        /// A null ClassName throws here, even though Equals accepts it.
+        /// A null ClassName hashes to 0, as Equals accepts it.
         /// </summary>
         public int GetHashCode(IActiveMaterial mat)
         {
-            return mat.ClassName.GetHashCode();
+            return mat.ClassName?.GetHashCode() ?? 0;
         }
     }
 }

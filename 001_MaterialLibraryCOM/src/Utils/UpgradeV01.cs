@@ -126,12 +126,12 @@ namespace MaterialLibraryCOM.Utils
                 CreateSFAxialTable();
             if(!Database.getSingleDBValue("SELECT EXISTS(SELECT tbl_name FROM sqlite_master WHERE tbl_name = 'tblMaterialSFAxial')", "0").Equals("0"))
             {
-                // The join condition 1=1 pairs every old axial row with every tblMaterialSF row
-                // whose OpID is 9. With 2 axial rows and 5 such rows, 10 rows are inserted.
+                // Each old axial row goes to the material, tool, duty and operation of its own
+                // definition, as in step 1; only operation 9 rows are carried.
                 Database.executeSQL(@"INSERT INTO tblSFAxial (MaterialID, ToolNameID, MachineDutyID, OpID, AxialPercentBuried, FeedRatePercent)
-                                    SELECT D.MaterialID, D.ToolNameID, D.MachineDutyID, D.OpID, A.AxialPercentBuried, A.FeedRatePercent
+                                    SELECT D.MaterialID, D.ToolNameID, D.MaterialDutyID, D.OpID, A.AxialPercentBuried, A.FeedRatePercent
                                     FROM (tblMaterialSFAxial A 
-                                    INNER JOIN tblMaterialSF D ON 1=1 
+                                    INNER JOIN tblMaterialSFDefinition D ON A.DefinitionID = D.DefinitionID 
                                     ) WHERE D.OpID = 9 ", false);
                 Database.executeSQL("DROP TABLE 'tblMaterialSFAxial'", false);
             }
