@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using LiveUpdateCOM;
 using Xunit;
 
@@ -71,6 +73,7 @@ namespace LibraryTests
         {
             File.WriteAllLines(CompanyUtils.iniFilePath, new[] { "[company]", "CompanyName=Acme Tooling", "Address1=1 Mill Road", "City=Dayton", "State=OH", "Zip=45402" });
             string program = Path.Combine(CompanyUtils.currentDirectory, "belsano.exe");
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             try
             {
                 CompanyUtils.LoadCompanyInfoFromIni();
@@ -84,9 +87,17 @@ namespace LibraryTests
                 Assert.False(CompanyUtils.VelveVelExists());
                 File.WriteAllText(program, "");
                 Assert.True(CompanyUtils.VelveVelExists());
+
+                // The version is read the same under a culture whose decimal separator is a comma.
+                double version = CompanyUtils.SYSTEM_VERSION;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                typeof(CompanyUtils).TypeInitializer.Invoke(null, null);
+                Assert.Equal(version, CompanyUtils.SYSTEM_VERSION);
             }
             finally
             {
+                Thread.CurrentThread.CurrentCulture = culture;
+                typeof(CompanyUtils).TypeInitializer.Invoke(null, null);
                 File.Delete(program);
                 File.Delete(CompanyUtils.iniFilePath);
             }

@@ -13,7 +13,7 @@ namespace LiveUpdateCOM
 
         private static Version VERSION = typeof(CompanyUtils).Assembly.GetName().Version;
 
-        public static double SYSTEM_VERSION { get; private set; } = double.Parse(VERSION.Major.ToString() + "." + VERSION.Minor.ToString());
+        public static double SYSTEM_VERSION { get; private set; } = double.Parse(VERSION.Major.ToString() + "." + VERSION.Minor.ToString(), System.Globalization.CultureInfo.InvariantCulture);
 
         public const string SYSTEM_NAME = "VelveVel";
 

@@ -298,13 +298,13 @@ namespace LiveUpdateCOM
             Cursor.Current = Cursors.WaitCursor;
 
             if (string.IsNullOrEmpty(SourceAddress))
-                SourceAddress = "https://" + CompanyUtils.OEMLiveUpdateURL + "/" + CompanyUtils.SYSTEM_VERSION.ToString("#0.0") + "/";
+                SourceAddress = "https://" + CompanyUtils.OEMLiveUpdateURL + "/" + CompanyUtils.SYSTEM_VERSION.ToString("#0.0", System.Globalization.CultureInfo.InvariantCulture) + "/";
 
             string URL = SourceAddress + FileName.ToLower();
             string iniSection = "Internet";
             bool webaccess = IniUtils.GetINIValue(CompanyUtils.iniFilePath, iniSection, "webaccess", 0F) != 0.0F;
             string proxyName = IniUtils.GetINIString(CompanyUtils.iniFilePath, iniSection, "proxyname", "");
-            short proxyPort = (short)IniUtils.GetINIValue(CompanyUtils.iniFilePath, iniSection, "proxyport", 80F);
+            int proxyPort = (int)IniUtils.GetINIValue(CompanyUtils.iniFilePath, iniSection, "proxyport", 80F);
             short timeout = (short)IniUtils.GetINIValue(CompanyUtils.iniFilePath, iniSection, "timeout", 300F);
             string proxyusername = IniUtils.GetINIString(CompanyUtils.iniFilePath, iniSection, "username", "");
             string proxypasswrd = UnScramble(IniUtils.GetINIString(CompanyUtils.iniFilePath, iniSection, "password", ""));
@@ -328,11 +328,14 @@ namespace LiveUpdateCOM
                 }
                 else
                 {
-                    //use the proxy
+                    //use the proxy, at proxyport unless proxyname gives a port of its own
+                    var proxyAddress = new UriBuilder(proxyName);
+                    if (proxyAddress.Uri.IsDefaultPort)
+                        proxyAddress.Port = proxyPort;
 
                     WebProxy proxyObject = new WebProxy()
                     {
-                        Address = new Uri(proxyName),
+                        Address = proxyAddress.Uri,
                         BypassProxyOnLocal = false,
                         UseDefaultCredentials = false,
 

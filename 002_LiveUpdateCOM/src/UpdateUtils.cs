@@ -93,7 +93,7 @@ namespace LiveUpdateCOM
       var filePath = Path.Combine(CompanyUtils.currentDirectory, "update.xml");
       Doc.Load(filePath);
 
-      if (Doc.SelectSingleNode("MSEXML/UpdateInfo/Version").InnerText != CompanyUtils.SYSTEM_VERSION.ToString())
+      if (Doc.SelectSingleNode("MSEXML/UpdateInfo/Version").InnerText != CompanyUtils.SYSTEM_VERSION.ToString(System.Globalization.CultureInfo.InvariantCulture))
       {
         if (StartupCheck) return;
 
@@ -317,7 +317,7 @@ namespace LiveUpdateCOM
         {
           var update = updates[index];
           IniUtils.TrySetINIBoolean(CompanyUtils.iniFilePath, "updates", update.UpdateNumber.ToString(), true, true);
-          MarkUpdateInstalled(ref update);
+          MarkUpdateInstalled(ref AvailableUpdates[Array.IndexOf(AvailableUpdates, update)]);
         }
       }
 
@@ -355,6 +355,7 @@ namespace LiveUpdateCOM
       Application.DoEvents();
       while (!(CompleteFlag | DateTime.Now > StartTime.AddSeconds(3)))
         Application.DoEvents();
+      SuccessFlag = SuccessFlag & CompleteFlag; // a page not loaded in time is a failure
       return SuccessFlag;
     }
 
@@ -380,6 +381,7 @@ namespace LiveUpdateCOM
         Application.DoEvents();
         while (!(CompleteFlag | DateTime.Now > StartTime.AddSeconds(3)))
           Application.DoEvents();
+        SuccessFlag = SuccessFlag & CompleteFlag; // a page not loaded in time is a failure
       }
       catch (Exception exc)
       {
@@ -461,6 +463,7 @@ namespace LiveUpdateCOM
         Application.DoEvents();
         while (!(CompleteFlag | DateTime.Now > StartTime.AddSeconds(5)))
           Application.DoEvents();
+        SuccessFlag = SuccessFlag & CompleteFlag; // a page not loaded in time is a failure
         return SuccessFlag;
       }
 
@@ -478,8 +481,8 @@ namespace LiveUpdateCOM
       Message = Message + "&CompanyName=" + EncodeParameterData(CompanyUtils.CompanyData.Name);
       Message = Message + "&CompanyAddress=" + EncodeParameterData(CompanyUtils.CompanyData.Address1 + @"\\" + CompanyUtils.CompanyData.City + ", " + CompanyUtils.CompanyData.State + " " + CompanyUtils.CompanyData.Zip);
       Message = Message + "&CurrentDate=" + DateTime.Now.ToString("MM-dd-yyyy");
-      Message = Message + "&Version=" + (CompanyUtils.SYSTEM_VERSION).ToString("##.00");
-      Message = Message + "&CurrentVersion=" + (CompanyUtils.SYSTEM_VERSION).ToString("##.00");
+      Message = Message + "&Version=" + (CompanyUtils.SYSTEM_VERSION).ToString("##.00", System.Globalization.CultureInfo.InvariantCulture);
+      Message = Message + "&CurrentVersion=" + (CompanyUtils.SYSTEM_VERSION).ToString("##.00", System.Globalization.CultureInfo.InvariantCulture);
       Message = Message + "&ComputerName=" + EncodeParameterData(Environment.GetEnvironmentVariable("COMPUTERNAME"));
       Message = Message + "&UserDomain=" + EncodeParameterData(Environment.GetEnvironmentVariable("USERDOMAIN"));
       Message = Message + "&UserName=" + EncodeParameterData(Environment.GetEnvironmentVariable("USERNAME"));
@@ -490,7 +493,7 @@ namespace LiveUpdateCOM
 
     private string EncodeParameterData(string Value)
     {
-      return WebUtility.HtmlEncode(Value);
+      return WebUtility.UrlEncode(Value);
     }
 
     public static void InstallUpdateFile(string FileName)

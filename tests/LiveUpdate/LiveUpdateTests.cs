@@ -63,6 +63,8 @@ namespace LibraryTests.LiveUpdate
         [Fact]
         public void DownloadLiveUpdater_LeavesTheCheckedPackageInTheTempFolder()
         {
+            // The proxy's port may be a setting of its own.
+            File.WriteAllLines(CompanyUtils.iniFilePath, new[] { "[Internet]", "proxyname=127.0.0.1", "proxyport=" + Environment.GetEnvironmentVariable("STUB_PORT") });
             Serve("update.pgm", Zip("LiveUpdater.exe"));
             string package = Remember(Path.Combine(TempFolder, "UPDATE.PGM"));
             string path = null;
