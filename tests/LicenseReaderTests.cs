@@ -82,7 +82,7 @@ namespace LibraryTests
             Assert.Equal(0, Utils.NulInteger("1.5"));
             Assert.Equal(42, Utils.NulInteger("42"));
             Assert.Equal(0F, Utils.NulFloat(DBNull.Value));
-            Assert.Equal(25F, Utils.NulFloat("-2.5"));
+            Assert.Equal(-2.5F, Utils.NulFloat("-2.5"));
             Assert.False(Utils.NulBoolean(DBNull.Value));
             Assert.False(Utils.NulBoolean("1"));
             Assert.True(Utils.NulBoolean("TRUE"));

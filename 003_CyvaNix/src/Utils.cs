@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -43,11 +44,13 @@ namespace CyvaNix
             }
         }
 
+        /// <summary>
+        /// One generator for every call, so calls made close together do not repeat a sequence.
+        /// </summary>
+        private static readonly Random rand = new Random();
+
         public static Int16 GetRandomNumber(ref Int16 low, ref Int16 high, [Optional, DefaultParameterValue("")] ref string EvenOdd)
         {
-            // A new time-seeded Random is created per call, so calls made close together can
-            // return the same sequence.
-            var rand = new Random();
             Int16 number;
             do
             {
@@ -99,10 +102,10 @@ namespace CyvaNix
                 // The second argument is a wildcard pattern such as "*.lic", not a regular
                 // expression.
                 string[] fileList = System.IO.Directory.GetFiles(path, fileRegEx);
-                // The first failure stops the loop, leaving the remaining matching files in place.
+                // Each file is deleted on its own, so one that fails leaves the others to go.
                 foreach (string file in fileList)
                 {
-                    System.IO.File.Delete(file);
+                    DeleteFile(file);
                 }
             }
             catch (Exception ex)
@@ -131,9 +134,9 @@ namespace CyvaNix
                 return 0F;
             }
 
-            // Digit stripping drops the sign and decimal point, so "-2.5" yields 25. When nothing
-            // parses, TryParse leaves rv at 0.
-            float.TryParse(vbUpdates.Val(x), out var rv);
+            // Read with a '.' decimal point whatever the culture, so "-2.5" yields -2.5. When
+            // nothing parses, TryParse leaves rv at 0.
+            float.TryParse(Convert.ToString(x, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out var rv);
             return rv;
         }
 
