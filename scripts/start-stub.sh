@@ -6,7 +6,7 @@ dotnet stubs/bin/Debug/net10.0/UpdateServerStub.dll 0 "$1" "$CERT_DIR/server.crt
     > .work/stub.out 2> .work/stub.log &
 STUB_PID=$!
 trap 'kill $STUB_PID 2>/dev/null || true' EXIT
-for _ in $(seq 50); do
+for _ in $(seq 150); do
     [ -s .work/stub.out ] && break
     sleep 0.2
 done
