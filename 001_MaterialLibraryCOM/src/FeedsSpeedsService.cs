@@ -559,7 +559,7 @@ namespace MaterialLibraryCOM
                         {
                             for (int idx = 0; idx < mixDensityArr.Length - 1; idx = idx + 2)
                             {
-                                axialDOCHandler.Create(materialID, toolNameID, materialDutyID, opTypeID, double.Parse(mixDensityArr[idx]), double.Parse(mixDensityArr[idx+1]));
+                                axialDOCHandler.Create(materialID, toolNameID, materialDutyID, opTypeID, double.Parse(mixDensityArr[idx], System.Globalization.CultureInfo.InvariantCulture), double.Parse(mixDensityArr[idx+1], System.Globalization.CultureInfo.InvariantCulture));
                             }
                         }
 

@@ -1,7 +1,9 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using MaterialLibraryCOM;
 using Xunit;
 
@@ -27,11 +29,15 @@ namespace LibraryTests.MaterialLibrary
         {
             TestDatabase.Create(TestDatabase.Shop + Staged + @"
                 (60, 'Carbide', 11, 1, '|0.25|0.5', '', '|300|0.002|0.6|350|0.003|1.05', '8620', 'G86200', 'A29', '8620', 0.283, 1.1, 1.2, 1.3, 0,
-                 'Heavy duty', '|50|80|100|60|75', 2, 0.1, '2025-01-02 00:00:00', 1.5, '2025-02-03 00:00:00');");
+                 'Heavy duty', '|12.5|80|100|60|75', 2, 0.1, '2025-01-02 00:00:00', 1.5, '2025-02-03 00:00:00');");
             Assert.Equal(1, ImportMaterialsService.MaterialToImportCount());
             var progress = new ProgressLog();
 
+            // The staged numbers have a '.' decimal point whatever the user's culture.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             var errors = FeedsSpeedsService.importSFData(progress, true, "Importing @materialName: @opName");
+            Thread.CurrentThread.CurrentCulture = culture;
 
             Assert.Empty(errors);
             Assert.Equal(0, ImportMaterialsService.MaterialToImportCount());
@@ -41,7 +47,7 @@ namespace LibraryTests.MaterialLibrary
                 TestDatabase.Rows("SELECT MaterialID, CommonName, UnifiedNumber, ASTM, SAE, MaterialClassID, MaterialDutyID, Density, HPTurn, MATINDEX FROM tblMaterial"));
             Assert.Equal("Heavy duty", new MaterialFeedSpeedService().GetMachineDutyName(3));
             Assert.Equal("(1|0|0.25|300|0.002|0.6) (1|0|0.5|350|0.003|1.05)", SpeedFeeds(5));
-            Assert.Equal(new[] { "5|1|3|1|50|80", "5|1|3|1|100|60" }, TestDatabase.Rows("SELECT MaterialID, ToolNameID, MachineDutyID, OpID, AxialPercentBuried, FeedRatePercent FROM tblSFAxial"));
+            Assert.Equal(new[] { "5|1|3|1|12.5|80", "5|1|3|1|100|60" }, TestDatabase.Rows("SELECT MaterialID, ToolNameID, MachineDutyID, OpID, AxialPercentBuried, FeedRatePercent FROM tblSFAxial"));
             Assert.Equal(new[] { "5|1|3|1|2" }, TestDatabase.Rows("SELECT MaterialID, OpID, MachineDutyID, ToolNameID, Preference FROM tblToolOrder"));
 
             var service = new MaterialService();
