@@ -50,15 +50,11 @@ namespace MaterialLibraryCOM.Handlers {
         DbParameter paramNewOpRange;
 
 
-        long currentID;
-        
-
         public MaterialSpeedFeedHandler() {
             DbConnection connection = ConnectionHandler.GetConnection();
             GetCreateCommand(connection);
             GetDuplicateCommand(connection);
             GetUpdateCommand(connection);
-            currentID = GetLastID();            
         }
 
         /// <summary>
@@ -69,12 +65,10 @@ namespace MaterialLibraryCOM.Handlers {
             GetCreateCommand(connection);
             GetDuplicateCommand(connection);
             GetUpdateCommand(connection);
-            currentID = GetLastID();
         }
 
         /// <summary>
-        /// The index reset makes IDs start again after the table is emptied. An existing handler
-        /// keeps its old currentID, though.
+        /// The index reset makes IDs start again after the table is emptied.
         /// </summary>
         public void ClearAll(){
             Database.executeSQL("DELETE FROM tblMaterialSF", false);
@@ -309,7 +303,7 @@ namespace MaterialLibraryCOM.Handlers {
         /// <summary>
         /// Copies every row of the range the lookup picks for the old measure, including rows
         /// stored with measure 0, under the new measure. SpeedFeedID is left for the database to
-        /// assign, and currentID is not advanced.
+        /// assign.
         /// </summary>
         public void Duplicate(SpeedFeed oldSpeedFeed, Decimal newRangeMeasure) {
             paramDuplicateMaterialID.Value = oldSpeedFeed.MaterialID;
@@ -340,7 +334,7 @@ namespace MaterialLibraryCOM.Handlers {
 
         /// <summary>
         /// Copies every speed/feed row of one material to another. New IDs are assigned by the
-        /// database, and currentID of existing handlers is not advanced.
+        /// database.
         /// </summary>
         public static void DuplicateMaterialSpeedFeeds(long MaterialID, long MaterialIDToDuplicate) {
             Database.executeSQL(string.Format(@"INSERT INTO tblMaterialSF 
@@ -544,16 +538,6 @@ namespace MaterialLibraryCOM.Handlers {
             Database.executeSQL(string.Format(@"DELETE FROM tblMaterialSF
 	            WHERE
 		            MaterialID = {0}", MaterialID), false);
-        }
-
-
-        /// <summary>
-        /// For an empty table MAX yields no value, which is read as 0, so the first ID handed out
-        /// is 1.
-        /// </summary>
-        long GetLastID() {
-            string result = Database.getSingleDBValue("SELECT MAX(SpeedFeedID) FROM tblMaterialSF", "");
-            return long.Parse(string.IsNullOrWhiteSpace(result) ? "0" : result);
         }
 
 
