@@ -126,17 +126,15 @@ namespace MaterialLibraryCOM
                     // If the range falls within the inputted diameter, return the range as it exists
                     bool shouldReturnRange = inputDiameter <= measure1s || index == rangeMeasures.Length;
 
-                    // The switch uses opID minus one, so case 0 means opID 1 and case 8 means opID
-                    // 9.
-                    switch (opID - 1) {
-                        case 0:
+                    switch (opID) {
                         case 1:
                         case 2:
                         case 3:
-                        case 25:
+                        case 4:
                         case 26:
                         case 27:
                         case 28:
+                        case 29:
 
                             // Range to be able to be returned.
                             if (shouldReturnRange)
@@ -144,7 +142,7 @@ namespace MaterialLibraryCOM
                                 return AssignArrayValues(arrMeasure, drMeasure);
                             }
                             break;
-                        case 10:
+                        case 11:
                             // Range to be able to be returned.
                             if (shouldReturnRange)
                             {
@@ -152,10 +150,10 @@ namespace MaterialLibraryCOM
                             }
                                 break;
                         // These ops always take the first range returned, whatever the diameter.
-                        case 4:
-                        case 24:
+                        case 5:
+                        case 25:
                             return AssignArrayValues(arrMeasure, drMeasure);
-                        case 17:
+                        case 18:
                             // Range to be able to be returned.
                             if (shouldReturnRange)
                             {
@@ -163,7 +161,7 @@ namespace MaterialLibraryCOM
                             }
                             break;
                         // These are based on the axial DOC range, relative to cut depth
-                        case 8:
+                        case 9:
                             // Range to be able to be returned.
                             if (shouldReturnRange)
                             {
@@ -375,22 +373,22 @@ namespace MaterialLibraryCOM
             }
 
             // Iterate over the import table, inserting data into the DB.
-            string[] arrSFData, arrRowData, arrColData, mixDensityArr;
+            string[] arrSFData, arrRowData, arrColData, arrEMillRatios;
             float measure1;
             int imported, measureCount;
-            long toolNameID, opID, imporIndex, materialID, materialDutyID, classID, opTypeID;
+            long toolNameID, opID, matIndex, materialID, materialDutyID, classID, opTypeID;
             string originalOpName = "";
             DbConnection conn = ConnectionHandler.GetConnection();
-            bool suppressEvent = true;
+            bool useLookupTable = true;
 
-            MaterialHandler matHandler = new MaterialHandler(conn, suppressEvent);
-            MaterialValueHandler matValueHandler = new MaterialValueHandler(conn, suppressEvent);
-            OperationHandler opHandler = new OperationHandler(conn, suppressEvent);
-            ToolHandler toolHandler = new ToolHandler(conn, suppressEvent);
-            ToolOrderHandler toolOrderHandler = new ToolOrderHandler(conn, suppressEvent);
-            MaterialDutyHandler materialDutyHandler = new MaterialDutyHandler(conn, suppressEvent);
-            MaterialSpeedFeedHandler sfHandler = new MaterialSpeedFeedHandler(conn, suppressEvent);
-            AxialDOCHandler axialDOCHandler = new AxialDOCHandler(conn, suppressEvent);
+            MaterialHandler matHandler = new MaterialHandler(conn, useLookupTable);
+            MaterialValueHandler matValueHandler = new MaterialValueHandler(conn, useLookupTable);
+            OperationHandler opHandler = new OperationHandler(conn, useLookupTable);
+            ToolHandler toolHandler = new ToolHandler(conn, useLookupTable);
+            ToolOrderHandler toolOrderHandler = new ToolOrderHandler(conn, useLookupTable);
+            MaterialDutyHandler materialDutyHandler = new MaterialDutyHandler(conn, useLookupTable);
+            MaterialSpeedFeedHandler sfHandler = new MaterialSpeedFeedHandler(conn, useLookupTable);
+            AxialDOCHandler axialDOCHandler = new AxialDOCHandler(conn, useLookupTable);
 
             // They may not give us the information we need to get unique IDs, so allow for a way to get called back for it.
             if (dutyTranslator != null) 
@@ -436,7 +434,7 @@ namespace MaterialLibraryCOM
                     //get the core instructions and data from the import row
                     string toolName = row.Field<string>("ToolName");
                     opID = row.Field<long>("OpIndex");
-                    imporIndex = row.Field<long>("MatIndex");
+                    matIndex = row.Field<long>("MatIndex");
                     string className = row.Field<string>("ClassName");
                     string rowData = row.Field<string>("RowData");
                     string colData = row.Field<string>("ColData");
@@ -466,10 +464,10 @@ namespace MaterialLibraryCOM
                         {
                             dataTransaction.Rollback();
                             // New handlers, so no cache keeps an ID that the rollback removed.
-                            matHandler = new MaterialHandler(conn, suppressEvent);
-                            opHandler = new OperationHandler(conn, suppressEvent);
-                            toolHandler = new ToolHandler(conn, suppressEvent);
-                            materialDutyHandler = new MaterialDutyHandler(conn, suppressEvent);
+                            matHandler = new MaterialHandler(conn, useLookupTable);
+                            opHandler = new OperationHandler(conn, useLookupTable);
+                            toolHandler = new ToolHandler(conn, useLookupTable);
+                            materialDutyHandler = new MaterialDutyHandler(conn, useLookupTable);
                             if (dutyTranslator != null) materialDutyHandler.AddTranslationKeys(dutyTranslator);
                             if (toolTranslator != null) toolHandler.AddTranslationKeys(toolTranslator);
                         }
@@ -520,17 +518,17 @@ namespace MaterialLibraryCOM
                             hpMill,
                             classID,
                             materialDutyID,
-                            imporIndex);
+                            matIndex);
 
-                        // A material value of type 1 is also written when only an average cost is
-                        // present, with scrapValue then defaulting to 0.
+                        // A scrap value is also written when only an average cost is present, with
+                        // scrapValue then defaulting to 0.
                         if (scrapValue > 0 || averageCost > 0)
                         {
-                            CreateMaterialValue(materialID, matValueHandler, 1L, scrapValue, scrapValueDate);
+                            CreateMaterialValue(materialID, matValueHandler, (long)MaterialHandler.ScrapValueTypes.ScrapValue, scrapValue, scrapValueDate);
                         }
                         if (averageCost > 0)
                         {
-                            CreateMaterialValue(materialID, matValueHandler, 2L, averageCost, averageCostDate);
+                            CreateMaterialValue(materialID, matValueHandler, (long)MaterialHandler.ScrapValueTypes.AverageCost, averageCost, averageCostDate);
                         }
 
                         //get the tooling ID for creating Material SF entries
@@ -551,15 +549,15 @@ namespace MaterialLibraryCOM
                         arrSFData = SplitSFToArray(sfData);
                         arrRowData = SplitSFToArray(rowData);
                         arrColData = SplitSFToArray(colData);
-                        mixDensityArr = SplitSFToArray(eMillRatios);
+                        arrEMillRatios = SplitSFToArray(eMillRatios);
 
                         // EMillRatios holds pairs of values; an odd trailing value is ignored
                         // because the loop stops at Length - 1.
-                        if(mixDensityArr.Length > 0)
+                        if(arrEMillRatios.Length > 0)
                         {
-                            for (int idx = 0; idx < mixDensityArr.Length - 1; idx = idx + 2)
+                            for (int idx = 0; idx < arrEMillRatios.Length - 1; idx = idx + 2)
                             {
-                                axialDOCHandler.Create(materialID, toolNameID, materialDutyID, opTypeID, double.Parse(mixDensityArr[idx], System.Globalization.CultureInfo.InvariantCulture), double.Parse(mixDensityArr[idx+1], System.Globalization.CultureInfo.InvariantCulture));
+                                axialDOCHandler.Create(materialID, toolNameID, materialDutyID, opTypeID, double.Parse(arrEMillRatios[idx], System.Globalization.CultureInfo.InvariantCulture), double.Parse(arrEMillRatios[idx+1], System.Globalization.CultureInfo.InvariantCulture));
                             }
                         }
 
@@ -681,9 +679,9 @@ namespace MaterialLibraryCOM
                     MaterialID = materialID,
                     ValueTypeID = ValueTypeID,
                     Value = Value,
-                    modify_ts = modify_ts == default(DateTime) ? default(DateTime) : modify_ts
+                    modify_ts = modify_ts
                 }
-            ); ;
+            );
         }
 
         static void SetSpeedFeedMeasures(SpeedFeed materialSpeedFeed, float[] Measures)

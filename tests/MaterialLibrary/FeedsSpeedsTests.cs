@@ -114,6 +114,10 @@ namespace LibraryTests.MaterialLibrary
             Assert.Equal("220", service.getSingleFSMetric(1, 2, 9, 2, new[] { "0.1", "0.7", "0", "0", "0" })[1]);
             Assert.Equal("220", service.getSingleFSMetric(1, 2, 9, 2, new[] { "0.1", "3", "0", "0", "0" })[1]);
 
+            // Operation 5 takes the first row whatever the diameter.
+            TestDatabase.Run("INSERT INTO tblMaterialSF (MaterialID, ToolNameID, MachineDutyID, OpID, Measure1, Measure2) VALUES (1, 1, 1, 5, 0.25, 90), (1, 1, 1, 5, 1, 95);");
+            Assert.Equal("90", service.getSingleFSMetric(1, 1, 5, 1, new[] { "0.8", "0", "0", "0", "0" })[1]);
+
             Assert.Equal(new[] { "0", "0", "0", "0", "0" }, service.getSingleFSMetric(1, 1, 1, 1, new[] { "abc", "0", "0", "0", "0" }));
             Assert.Equal(new[] { "0", "0", "0", "0", "0" }, service.getSingleFSMetric(1, 2, 1, 1, new[] { "0.4", "0", "0", "0", "0" }));
         }
