@@ -240,14 +240,14 @@ namespace MaterialLibraryCOM
         {
             System.Data.DataSet ds = GetMaterialSFOps("temp");
 
-            System.Collections.Generic.List<Models.MaterialSpeedFeedOp> supModels = new System.Collections.Generic.List<Models.MaterialSpeedFeedOp>(ds.Tables[0].Rows.Count);
+            System.Collections.Generic.List<Models.MaterialSpeedFeedOp> ops = new System.Collections.Generic.List<Models.MaterialSpeedFeedOp>(ds.Tables[0].Rows.Count);
             foreach (System.Data.DataRow dr in ds.Tables[0].Rows)
             {
                 Models.MaterialSpeedFeedOp model = GetMaterialSpeedFeedOpFromRow(dr);
-                supModels.Add(model);
+                ops.Add(model);
             }
 
-            return supModels.ToArray();
+            return ops.ToArray();
         }
 
         public int GetMachineDutyCount()
@@ -316,7 +316,7 @@ namespace MaterialLibraryCOM
         {
             System.Data.DataSet ds = Handlers.ToolHandler.GetToolListForOperationID(OpID);
 
-            System.Collections.Generic.List<Models.MaterialSpeedFeedOpTool> supModels = new System.Collections.Generic.List<Models.MaterialSpeedFeedOpTool>(ds.Tables[0].Rows.Count);
+            System.Collections.Generic.List<Models.MaterialSpeedFeedOpTool> tools = new System.Collections.Generic.List<Models.MaterialSpeedFeedOpTool>(ds.Tables[0].Rows.Count);
             foreach (System.Data.DataRow dr in ds.Tables[0].Rows)
             {
                 Models.MaterialSpeedFeedOpTool model = new Models.MaterialSpeedFeedOpTool()
@@ -326,17 +326,17 @@ namespace MaterialLibraryCOM
                     ToolName = dr.Field<string>("ToolName")
                 };
 
-                supModels.Add(model);
+                tools.Add(model);
             }
 
-            return supModels.ToArray();
+            return tools.ToArray();
         }
 
         public static Models.ToolOrderNamed[] GetToolListOrder(long OperationID, long MaterialID, long MachineDutyID)
         {
             System.Data.DataSet ds = Handlers.ToolHandler.GetToolListOrderForOperationID(OperationID, MaterialID, MachineDutyID);
 
-            System.Collections.Generic.List<Models.ToolOrderNamed> supModels = new System.Collections.Generic.List<Models.ToolOrderNamed>(ds.Tables[0].Rows.Count);
+            System.Collections.Generic.List<Models.ToolOrderNamed> toolOrders = new System.Collections.Generic.List<Models.ToolOrderNamed>(ds.Tables[0].Rows.Count);
             foreach (System.Data.DataRow dr in ds.Tables[0].Rows)
             {
                 Models.ToolOrderNamed model = new Models.ToolOrderNamed()
@@ -350,10 +350,10 @@ namespace MaterialLibraryCOM
                     ToolName = dr.Field<string>("ToolName")
                 };
 
-                supModels.Add(model);
+                toolOrders.Add(model);
             }
 
-            return supModels.ToArray();
+            return toolOrders.ToArray();
         }
 
         public static System.Data.DataSet GetAllToolNames()
@@ -368,7 +368,7 @@ namespace MaterialLibraryCOM
 
         private static Models.MaterialSpeedFeedOp GetMaterialSpeedFeedOpFromRow(System.Data.DataRow dr)
         {
-            Models.MaterialSpeedFeedOp supModel = new Models.MaterialSpeedFeedOp()
+            Models.MaterialSpeedFeedOp op = new Models.MaterialSpeedFeedOp()
             {
                 OpID = dr.Field<long>("OpID"),
                 OpName = dr.Field<string>("OpName"),
@@ -380,7 +380,7 @@ namespace MaterialLibraryCOM
                 modify_ts = dr.Field<System.DateTime>("modify_ts")
             };
 
-            return supModel;
+            return op;
         }
 
         private static Models.MaterialSpeedFeedOpRangeManageObject GetBaseMaterialSpeedFeedOpRangeFromRow(System.Data.DataRow dr)
@@ -444,9 +444,7 @@ namespace MaterialLibraryCOM
             // escaped form.
             ToolName = SharedStructures.Database.formatSQL(ToolName);
 
-            bool skipUpdatingToolTables = false;
-
-            Handlers.ToolHandler handler = new Handlers.ToolHandler(Handlers.ConnectionHandler.GetConnection(), skipUpdatingToolTables);
+            Handlers.ToolHandler handler = new Handlers.ToolHandler(Handlers.ConnectionHandler.GetConnection(), false);
             // Reuses an existing tool of the same name, otherwise creates one; the speeds and
             // feeds of the old tool for this material, duty and operation are then copied to it.
             long newToolNameID = handler.GetOrCreate(ToolName);
@@ -532,8 +530,7 @@ namespace MaterialLibraryCOM
 
         public static void DeleteTool(long MaterialID, long ToolNameID, long MachineDutyID, long OpID, System.IProgress<Models.ProgressHolder> progress = null, string statusUpdateTemplate = "")
         {
-            bool skipUpdatingToolTables = false;
-            Handlers.ToolHandler handler = new Handlers.ToolHandler(Handlers.ConnectionHandler.GetConnection(), skipUpdatingToolTables);
+            Handlers.ToolHandler handler = new Handlers.ToolHandler(Handlers.ConnectionHandler.GetConnection(), false);
 
             if (progress != null)
             {
@@ -554,14 +551,13 @@ namespace MaterialLibraryCOM
 
         public static void DeleteDutyClass(long MachineDutyID, System.IProgress<Models.ProgressHolder> progress = null, string deleteSFMessage = "", string deleteMachineDutyMessage = "")
         {
-            bool skipUpdatingToolTables = false;
-            Handlers.MaterialDutyHandler handler = new Handlers.MaterialDutyHandler(Handlers.ConnectionHandler.GetConnection(), skipUpdatingToolTables);
+            Handlers.MaterialDutyHandler handler = new Handlers.MaterialDutyHandler(Handlers.ConnectionHandler.GetConnection(), false);
 
             // Speeds and feeds are removed before the duty row itself, so no speed or feed row is
             // left pointing at a deleted duty.
             UpdateDeleteDutyClassProgress(1, deleteSFMessage, progress);
             handler.DeleteMachineDutySpeedFeeds(MachineDutyID);
-            UpdateDeleteDutyClassProgress(4, deleteMachineDutyMessage, progress);
+            UpdateDeleteDutyClassProgress(STEP_COUNT, deleteMachineDutyMessage, progress);
             handler.Delete(MachineDutyID);
         }
 
