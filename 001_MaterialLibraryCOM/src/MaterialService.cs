@@ -119,7 +119,7 @@ namespace MaterialLibraryCOM
         {
             MaterialValueHandler valHandler = new MaterialValueHandler();
             var matMgmtInfoList = this.GetAllMaterialsInfo();
-            var fullMatnfoList = new List<MaterialFullCostInfo>(matMgmtInfoList.Length);
+            var fullMatInfoList = new List<MaterialFullCostInfo>(matMgmtInfoList.Length);
 
             foreach (var matMgmtInfo in matMgmtInfoList)
             {
@@ -128,7 +128,7 @@ namespace MaterialLibraryCOM
                 MaterialValue scrapValue = valHandler.GetLatest(matMgmtInfo.MaterialID, (long)MaterialHandler.ScrapValueTypes.ScrapValue);
                 MaterialValue avgCost = valHandler.GetLatest(matMgmtInfo.MaterialID, (long)MaterialHandler.ScrapValueTypes.AverageCost);
 
-                fullMatnfoList.Add(new MaterialFullCostInfo(matMgmtInfo)
+                fullMatInfoList.Add(new MaterialFullCostInfo(matMgmtInfo)
                 {
                     ScrapValue = scrapValue.Value,
                     ScrapValueDate = scrapValue.modify_ts,
@@ -137,7 +137,7 @@ namespace MaterialLibraryCOM
                 });
             }
 
-            return fullMatnfoList.ToArray();
+            return fullMatInfoList.ToArray();
         }
 
         public MaterialBaseCostInfo GetMaterialBaseCostInfo(string CommonName)
@@ -363,9 +363,9 @@ namespace MaterialLibraryCOM
         {
             var material = new MaterialLibraryManageObject()
             {
-                MaterialID = (long)matRow.Field<long>("MaterialID"),
-                CommonName = (string)matRow.Field<string>("CommonName"),
-                UnifiedNumber = (string)matRow.Field<string>("UnifiedNumber"),
+                MaterialID = matRow.Field<long>("MaterialID"),
+                CommonName = matRow.Field<string>("CommonName"),
+                UnifiedNumber = matRow.Field<string>("UnifiedNumber"),
                 ASTM = matRow.Field<string>("ASTM"),
                 SAE = matRow.Field<string>("SAE"),
                 Description = matRow.Field<string>("Description"),
@@ -397,9 +397,9 @@ namespace MaterialLibraryCOM
         {
             var activeMaterial = new ActiveMaterialDisplay()
             {
-                MaterialID = (long)matRow.Field<long>("MaterialID"),
-                CommonName = (string)matRow.Field<string>("CommonName"),
-                UnifiedNumber = (string)matRow.Field<string>("UnifiedNumber"),
+                MaterialID = matRow.Field<long>("MaterialID"),
+                CommonName = matRow.Field<string>("CommonName"),
+                UnifiedNumber = matRow.Field<string>("UnifiedNumber"),
                 ASTM = matRow.Field<string>("ASTM"),
                 SAE = matRow.Field<string>("SAE"),
                 Description = matRow.Field<string>("Description"),
@@ -415,7 +415,7 @@ namespace MaterialLibraryCOM
             var materialDuty = new MaterialDuty()
             {
                 MaterialDutyID = matRow.Field<long>("MaterialDutyID"),
-                DutyName = (string)matRow.Field<string>("DutyName"),
+                DutyName = matRow.Field<string>("DutyName"),
                 modify_ts = matRow.Field<DateTime>("modify_ts")
             };
             return materialDuty;

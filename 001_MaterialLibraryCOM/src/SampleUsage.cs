@@ -46,14 +46,14 @@ namespace MaterialLibraryCOM
         {
             FeedsSpeedsService feedService = new FeedsSpeedsService();
 
-            double MaterialSFMax;
+            double SFM;
             double IPR;
             double IPM;
             // The last three arguments are out values for surface speed, feed per revolution and
             // feed per minute.
-            feedService.GetSingleFeedsSpeeds(1314, 2, 9, "Carbide", 0.2, 0.5, 0.25, out MaterialSFMax, out IPR, out IPM);
+            feedService.GetSingleFeedsSpeeds(1314, 2, 9, "Carbide", 0.2, 0.5, 0.25, out SFM, out IPR, out IPM);
 
-            System.Console.WriteLine(string.Format("Got values: SFM: {0}, IPR: {1}, IPM: {2}", MaterialSFMax, IPR, IPM));
+            System.Console.WriteLine(string.Format("Got values: SFM: {0}, IPR: {1}, IPM: {2}", SFM, IPR, IPM));
         }
 
     }
