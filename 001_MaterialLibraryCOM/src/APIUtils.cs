@@ -38,7 +38,7 @@ namespace MaterialLibraryCOM
         /// Static, so every instance shares the path most recently set by SetApplicationPath.
         /// Before that it points at MaterialLibrary.config in the AppDomain base directory.
         /// </summary>
-        private static string matLibConfigPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"MaterialLibrary.config");
+        private static string matLibConfigPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, configFileName);
         private LoggerFactory logger = new LoggerFactory();
 
         #endregion

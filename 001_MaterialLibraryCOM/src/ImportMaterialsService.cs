@@ -416,14 +416,14 @@ namespace MaterialLibraryCOM
             {
                 // One float per 4 characters. With 10 characters, 2 floats are read and the
                 // trailing characters are ignored.
-                var iFactoredSpeedObjectCount = rawRowData.Length / 4;
+                var floatCount = rawRowData.Length / 4;
                 // The bytes come from the system default code page, which must match how the blob
                 // was first stored as text.
                 using (MemoryStream ms = new MemoryStream(System.Text.Encoding.Default.GetBytes(rawRowData)))
                 {
                     using (BinaryReader br = new BinaryReader(ms))
                     {
-                        for (int i = 0; i < iFactoredSpeedObjectCount; i++)
+                        for (int i = 0; i < floatCount; i++)
                         {
                             float tmpValue = br.ReadSingle();
                             // With saveZeros false, zero and negative values are dropped, which

@@ -33,9 +33,7 @@ namespace MaterialLibraryCOM.Handlers {
 		/// database.
 		/// </summary>
 		public MaterialDutyHandler() {
-			DbConnection conn = ConnectionHandler.GetConnection();
-
-			GetCreateCommand(conn);
+			GetCreateCommand(ConnectionHandler.GetConnection());
 
 			currentID = GetLastID();
 		}

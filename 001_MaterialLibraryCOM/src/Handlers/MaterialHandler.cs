@@ -54,8 +54,7 @@ namespace MaterialLibraryCOM.Handlers
 
 		public MaterialHandler()
 		{
-			var c = ConnectionHandler.GetConnection();
-			GetCreateCommand(c);
+			GetCreateCommand(ConnectionHandler.GetConnection());
 			currentID = GetLastID();
 		}
 
@@ -326,10 +325,6 @@ namespace MaterialLibraryCOM.Handlers
 		}
 
 		public void Update(MaterialLibraryManageObject mat) {
-			double HPTurn = mat.HPTurn;
-			double HPDrill = mat.HPDrill;
-			double HPMill = mat.HPMill;
-
 			// MaterialDutyID and MATINDEX are not written here, so they keep their stored values.
 			// The numbers use invariant culture so a comma locale does not break the SQL.
 			Database.executeSQL($@"UPDATE tblMaterial SET
@@ -340,9 +335,9 @@ namespace MaterialLibraryCOM.Handlers
                 Description = '{Escape(mat.Description)}',
                 MaterialClassID = {mat.MaterialClassID},
                 Density = {mat.Density.ToString(CultureInfo.InvariantCulture)},
-                HPTurn = {HPTurn.ToString(CultureInfo.InvariantCulture)},
-                HPDrill = {HPDrill.ToString(CultureInfo.InvariantCulture)},
-                HPMill = {HPMill.ToString(CultureInfo.InvariantCulture)},
+                HPTurn = {mat.HPTurn.ToString(CultureInfo.InvariantCulture)},
+                HPDrill = {mat.HPDrill.ToString(CultureInfo.InvariantCulture)},
+                HPMill = {mat.HPMill.ToString(CultureInfo.InvariantCulture)},
                 MaterialName5 = '{Escape(mat.MaterialName5)}',
                 MaterialName6 = '{Escape(mat.MaterialName6)}',
                 MaterialName7 = '{Escape(mat.MaterialName7)}',

@@ -81,7 +81,7 @@ namespace MaterialLibraryCOM.Handlers {
         /// 0.4 selects the 0.5 rows.
         /// </summary>
         private static string GetSQLRangeMeasureWhereGreater(long MaterialID, long ToolNameID, long MachineDutyID, long OpID, decimal RangeMeasure) {
-            decimal minimum = (decimal)0.0000000001;
+            decimal minimum = 0.0000000001m;
 
             // Lowering the bound by 1e-10 lets a stored value that equals the request still count
             // as "at or above" when the stored double is slightly smaller than the decimal passed
@@ -106,7 +106,7 @@ namespace MaterialLibraryCOM.Handlers {
         /// and 1.0, a request of 2.0 selects the 1.0 rows.
         /// </summary>
         private static string GetSQLRangeMeasureWhereLess(long MaterialID, long ToolNameID, long MachineDutyID, long OpID, decimal RangeMeasure) {
-            decimal minimum = (decimal)0.0000000001;
+            decimal minimum = 0.0000000001m;
 
             // Raising the bound by 1e-10 keeps an equal stored value inside "at or below" despite
             // double rounding.
@@ -230,7 +230,7 @@ namespace MaterialLibraryCOM.Handlers {
         /// SpeedFeedID is left for the database to assign, as in Duplicate, so rows inserted by
         /// other means after construction are never given the same ID.
         /// </summary>
-        public void Create(long MaterialID, long ToolNameID, long MachineDutyID, long OpID, double RangeMeasure, string RangeTitle, long RangeUnitID,  double Measure1, double Measure2, double Measure3, double Measure4, long MeasureLabel1, long MeasureLabel2, long MeasureLabel3, long MeasureLabel4) {
+        public void Create(long MaterialID, long ToolNameID, long MachineDutyID, long OpID, double RangeMeasure, string RangeTitle, long RangeUnitID,  double Measure1, double Measure2, double Measure3, double Measure4, long Measure1UnitID, long Measure2UnitID, long Measure3UnitID, long Measure4UnitID) {
        
             paramID.Value = DBNull.Value;
             paramMaterialID.Value = MaterialID;
@@ -246,10 +246,10 @@ namespace MaterialLibraryCOM.Handlers {
             paramMeasures1.Value = Measure2;
             paramMeasures2.Value = Measure3;
             paramMeasures3.Value = Measure4;
-            paramMeasuresLabel0.Value = MeasureLabel1;
-            paramMeasuresLabel1.Value = MeasureLabel2;
-            paramMeasuresLabel2.Value = MeasureLabel3;
-            paramMeasuresLabel3.Value = MeasureLabel4;
+            paramMeasuresLabel0.Value = Measure1UnitID;
+            paramMeasuresLabel1.Value = Measure2UnitID;
+            paramMeasuresLabel2.Value = Measure3UnitID;
+            paramMeasuresLabel3.Value = Measure4UnitID;
 
             command.ExecuteNonQuery();            
         }

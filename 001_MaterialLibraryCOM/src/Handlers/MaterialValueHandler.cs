@@ -30,8 +30,7 @@ namespace MaterialLibraryCOM.Handlers
 
 		public MaterialValueHandler()
 		{
-			var c = ConnectionHandler.GetConnection();
-			GetCreateCommand(c);
+			GetCreateCommand(ConnectionHandler.GetConnection());
 			currentID = GetLastID();
 		}
 

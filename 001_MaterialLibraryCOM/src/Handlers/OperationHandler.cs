@@ -137,8 +137,7 @@ namespace MaterialLibraryCOM.Handlers
             var sMax = SharedStructures.Database.getSingleDBValue("SELECT MAX(OpID) FROM tblMaterialSFOp", "");
             // MAX over an empty table gives no value, so counting starts at 0 and the first
             // created OpID is 1.
-            var newID = long.Parse(string.IsNullOrWhiteSpace(sMax) ? "0" : sMax);
-            return newID;
+            return long.Parse(string.IsNullOrWhiteSpace(sMax) ? "0" : sMax);
         }
 
         /// <summary>

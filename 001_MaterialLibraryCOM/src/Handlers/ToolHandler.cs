@@ -90,8 +90,7 @@ namespace MaterialLibraryCOM.Handlers
         private long GetLastID()
         {
             var sMax = SharedStructures.Database.getSingleDBValue("SELECT MAX(ToolNameID) FROM tblMaterialToolName", "");
-            var newID = long.Parse(string.IsNullOrWhiteSpace(sMax) ? "0" : sMax);
-            return newID;
+            return long.Parse(string.IsNullOrWhiteSpace(sMax) ? "0" : sMax);
         }
 
         /// <summary>
