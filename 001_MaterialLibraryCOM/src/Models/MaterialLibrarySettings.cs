@@ -43,8 +43,7 @@ namespace MaterialLibraryCOM.Models {
 		}
 
 		/// <summary>
-		/// Only "SQLite" appears in the shown code; ConnectionHandler passes that literal and does
-		/// not read this value.
+		/// ConnectionHandler passes "SQLite" itself and does not read this value.
 		/// </summary>
 		[ConfigurationProperty("DBType", DefaultValue = "SQLite", IsKey = true, IsRequired = true)]
 		public string DBType {
