@@ -72,7 +72,7 @@ namespace LiveUpdateCOM
           functionReturnValue = downloadUtils.UpdateCount > 0;
         }
       }
-      catch (Exception exc)
+      catch (Exception)
       {
       }
       return functionReturnValue;
@@ -146,12 +146,12 @@ namespace LiveUpdateCOM
 
         UpdateType newUpdate = new UpdateType()
         {
-          name_Renamed = updateNode.Attributes.GetNamedItem("NAME").InnerText,
+          Name = updateNode.Attributes.GetNamedItem("NAME").InnerText,
           Description = updateNode.Attributes.GetNamedItem("DESCRIPTION").InnerText,
           FileName = updateNode.Attributes.GetNamedItem("FILENAME").InnerText.ToLower(),
           UpdateNumber = int.Parse(updateNode.Attributes.GetNamedItem("UPDATENUM").InnerText),
           WCID = short.Parse(updateNode.Attributes.GetNamedItem("WCID").InnerText),
-          Size_Renamed = double.Parse(updateNode.Attributes.GetNamedItem("SIZE").InnerText),
+          Size = double.Parse(updateNode.Attributes.GetNamedItem("SIZE").InnerText),
           Notify = notify
         };
         if (DateTime.TryParse(updateNode.Attributes.GetNamedItem("DATE").InnerText, out DateTime parsedCreateDate))
@@ -178,8 +178,8 @@ namespace LiveUpdateCOM
       {
         UpdateType newFile = new UpdateType()
         {
-          name_Renamed = fileNode.Attributes.GetNamedItem("NAME").InnerText,
-          Size_Renamed = double.Parse(fileNode.Attributes.GetNamedItem("SIZE").InnerText)
+          Name = fileNode.Attributes.GetNamedItem("NAME").InnerText,
+          Size = double.Parse(fileNode.Attributes.GetNamedItem("SIZE").InnerText)
         };
         if (DateTime.TryParse(fileNode.Attributes.GetNamedItem("FILEDATE").InnerText, out DateTime parsedFileDate))
         {
@@ -220,9 +220,9 @@ namespace LiveUpdateCOM
 
     private UpdateType GetSpecialFile(string FileName)
     {
-      for (int I = 0, loopTo = SpecialFiles.Length; I < loopTo; I++)
+      for (int I = 0; I < SpecialFiles.Length; I++)
       {
-        if (SpecialFiles[I].name_Renamed.ToLower() == FileName.ToLower())
+        if (SpecialFiles[I].Name.ToLower() == FileName.ToLower())
         {
           return SpecialFiles[I];
         }
@@ -233,7 +233,7 @@ namespace LiveUpdateCOM
 
     public float GetSpecialFileSize(string FileName)
     {
-      return (float)GetSpecialFile(FileName).Size_Renamed;
+      return (float)GetSpecialFile(FileName).Size;
     }
 
     public DateTime GetSpecialFileDate(string FileName)
@@ -249,18 +249,17 @@ namespace LiveUpdateCOM
       downloadUtils.DownloadedSize = 0;
       downloadUtils.CurrentFileName = FileName;
       downloadUtils.DownloadInProgressFlag = true;
-      bool Return = false;
-      Return = !downloadUtils.DownloadFile(FileName, true, false, "");
-      if (Return | SystemEscapeFlag)
+      bool failed = !downloadUtils.DownloadFile(FileName, true, false, "");
+      if (failed | SystemEscapeFlag)
       {
         return false;
       }
       else
       {
-        for (int I = 0, loopTo = Updates.Length; I <= loopTo - 1; I++)
+        for (int I = 0; I < Updates.Length; I++)
         {
           UpdateType Update = Updates[I];
-          if (Update.name_Renamed == FileName)
+          if (Update.Name == FileName)
           {
             MarkUpdateInstalled(ref Update);
             Updates[I] = Update;
@@ -285,7 +284,7 @@ namespace LiveUpdateCOM
           Text += Update.Description;
 
           downloadUtils.UpdateCount += 1;
-          downloadUtils.TotalSize += (float)Update.Size_Renamed;
+          downloadUtils.TotalSize += (float)Update.Size;
         }
       }
 
@@ -383,7 +382,7 @@ namespace LiveUpdateCOM
           Application.DoEvents();
         SuccessFlag = SuccessFlag & CompleteFlag; // a page not loaded in time is a failure
       }
-      catch (Exception exc)
+      catch (Exception)
       {
         SuccessFlag = false;
       }
@@ -411,7 +410,7 @@ namespace LiveUpdateCOM
         {
           Text = File.ReadAllText(CompanyUtils.iniFilePath);
         }
-        catch (Exception exc)
+        catch (Exception)
         {
           return Message;
         }
@@ -427,9 +426,9 @@ namespace LiveUpdateCOM
         list.AddRange(lines);
         for (var I = 0; I < list.Count; I++)
         {
-          if (!string.IsNullOrWhiteSpace(list[I].ToString()))
+          if (!string.IsNullOrWhiteSpace(list[I]))
           {
-            Message = Message + "&" + list[I].ToString();
+            Message = Message + "&" + list[I];
           }
         }
 
@@ -537,19 +536,13 @@ namespace LiveUpdateCOM
     // determine LiveUpdater.exe version
     private string UpdaterVersion()
     {
-      
-      var version = GetFileVersion(strFilePath);
-
-      return version;
+      return GetFileVersion(strFilePath);
     }
 
     // determine BelsaNo.exe version
     private string MESVersion()
     {
-      var path = Path.Combine(CompanyUtils.currentDirectory, @"belsano.exe");
-      var version = GetFileVersion(path);
-
-      return version;
+      return GetFileVersion(Path.Combine(CompanyUtils.currentDirectory, @"belsano.exe"));
     }
   }
 
@@ -557,12 +550,12 @@ namespace LiveUpdateCOM
   {
     public DateTime CreateDate;
     public DateTime FileDate;
-    public string name_Renamed;
+    public string Name;
     public string Description;
     public string FileName;
     public int UpdateNumber;
     public short WCID;
-    public double Size_Renamed;
+    public double Size;
     public bool Duplicate;
     public bool Installed;
     public bool Notify;
