@@ -129,13 +129,13 @@ namespace LiveUpdateCOM
                 return "";
             }
 
-            string UpdaterLiveFile = Path.Combine(CompanyUtils.currentDirectory, matLibPackagedFileName);
-            if (File.Exists(UpdaterLiveFile))
+            string matLibPackageFileName = Path.Combine(CompanyUtils.currentDirectory, matLibPackagedFileName);
+            if (File.Exists(matLibPackageFileName))
             {
-                FileUtils.MoveFile(UpdaterLiveFile, Path.Combine(tempDir, matLibPackagedFileName));
-                UpdaterLiveFile = Path.Combine(tempDir, matLibPackagedFileName);
+                FileUtils.MoveFile(matLibPackageFileName, Path.Combine(tempDir, matLibPackagedFileName));
+                matLibPackageFileName = Path.Combine(tempDir, matLibPackagedFileName);
             }
-            return UpdaterLiveFile;
+            return matLibPackageFileName;
         }
 
         public bool InstallMatLib(string destFolder, bool silent = true)
@@ -307,7 +307,7 @@ namespace LiveUpdateCOM
             int proxyPort = (int)IniUtils.GetINIValue(CompanyUtils.iniFilePath, iniSection, "proxyport", 80F);
             short timeout = (short)IniUtils.GetINIValue(CompanyUtils.iniFilePath, iniSection, "timeout", 300F);
             string proxyusername = IniUtils.GetINIString(CompanyUtils.iniFilePath, iniSection, "username", "");
-            string proxypasswrd = UnScramble(IniUtils.GetINIString(CompanyUtils.iniFilePath, iniSection, "password", ""));
+            string proxyPassword = UnScramble(IniUtils.GetINIString(CompanyUtils.iniFilePath, iniSection, "password", ""));
             
             string localpath = Path.Combine(tempDir, FileName);
 
@@ -340,7 +340,7 @@ namespace LiveUpdateCOM
                         UseDefaultCredentials = false,
 
                         // Network Credentials are optional
-                        Credentials = new NetworkCredential(userName: proxyusername, password: proxypasswrd)
+                        Credentials = new NetworkCredential(userName: proxyusername, password: proxyPassword)
                     };
 
                     var httpClientHandler = new HttpClientHandler()
@@ -384,24 +384,24 @@ namespace LiveUpdateCOM
 
         #region unscramble
 
-        private string UnScramble(string Text_Renamed, string PasswordName = "")
+        private string UnScramble(string Text, string PasswordName = "")
         {
             ///'/// PASSWORDS are stored in the INI as two ASCII values multiplied together.  This code tests that the two multipliers are valid and then divides and builds the actual password.
 
-            if (!string.IsNullOrWhiteSpace(Text_Renamed))
+            if (!string.IsNullOrWhiteSpace(Text))
             {
                 ///' load a character array from the string
-                var T = new char[Text_Renamed.Length];
+                var T = new char[Text.Length];
 
-                for (int i = 1; i < Text_Renamed.Length; i++)
+                for (int i = 1; i < Text.Length; i++)
                 {
                     ///'/// PASSWORDS are stored in the INI file as two ASCII characters multiplied together then rendered as a character.  This code reverses that process
-                    T[i] = (char)(Text_Renamed[i] / 2);
+                    T[i] = (char)(Text[i] / 2);
 
                 }
 
             }
-            return Text_Renamed;
+            return Text;
         }
 
         #endregion

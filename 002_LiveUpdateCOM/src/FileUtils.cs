@@ -61,18 +61,18 @@ namespace LiveUpdateCOM
 
         #region Basic File Operations
 
-        public static void DeleteFile(string X)
+        public static void DeleteFile(string FileName)
         {
             try
             {
-                if (File.Exists(X))
+                if (File.Exists(FileName))
                 {
-                    File.Delete(X);
+                    File.Delete(FileName);
                 }
             }
             catch (Exception )
             {
-                MessageBox.Show("Unable to delete file " + X + ", use Windows Explorer to delete this file and click OK to continue.");
+                MessageBox.Show("Unable to delete file " + FileName + ", use Windows Explorer to delete this file and click OK to continue.");
             }
 
         }
@@ -105,11 +105,11 @@ namespace LiveUpdateCOM
             }
             catch (Exception)
             {
-                string x = "Unable to move file " + Source + " to " + Dest + Environment.NewLine;
-                x = x + "Other users may be using the software or you may not have the required network permissions." + Environment.NewLine;
-                x = x + "Use Windows Explorer to move this file." + Environment.NewLine;
+                string message = "Unable to move file " + Source + " to " + Dest + Environment.NewLine;
+                message = message + "Other users may be using the software or you may not have the required network permissions." + Environment.NewLine;
+                message = message + "Use Windows Explorer to move this file." + Environment.NewLine;
 
-                MessageBox.Show(x);
+                MessageBox.Show(message);
                 return false;
             }
 

@@ -9,11 +9,11 @@ namespace LiveUpdateCOM
         {
 
             ///' IMPORTANT:  returns an empty string on exception rather than the NUL terminated string returned by Windows API
-            var _IniFile = new IniFile(FileName);
+            var iniFile = new IniFile(FileName);
 
             try
             {
-                string ret = _IniFile.Read(sKeyName, SectionName);
+                string ret = iniFile.Read(sKeyName, SectionName);
                 return ret ?? "";
             }
             catch (Exception)
@@ -54,8 +54,8 @@ namespace LiveUpdateCOM
 
         public static void SetINIString(string FileName, string SectionName, string sKeyName, string KeyValue, bool VerifyFlag = false)
         {
-            var _IniFile = new IniFile(FileName);
-            _IniFile.Write(sKeyName, KeyValue.Trim(), SectionName);
+            var iniFile = new IniFile(FileName);
+            iniFile.Write(sKeyName, KeyValue.Trim(), SectionName);
         }
 
         public static void SetINIValue(string FileName, string SectionName, string sKeyName, object KeyValue, bool VerifyFlag = false)
