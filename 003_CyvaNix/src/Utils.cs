@@ -95,13 +95,12 @@ namespace CyvaNix
             }
         }
 
-        public static void DeleteFileOfType(string path, string fileRegEx)
+        public static void DeleteFileOfType(string path, string searchPattern)
         {
             try
             {
-                // The second argument is a wildcard pattern such as "*.lic", not a regular
-                // expression.
-                string[] fileList = System.IO.Directory.GetFiles(path, fileRegEx);
+                // The second argument is a wildcard pattern such as "*.lic".
+                string[] fileList = System.IO.Directory.GetFiles(path, searchPattern);
                 // Each file is deleted on its own, so one that fails leaves the others to go.
                 foreach (string file in fileList)
                 {
@@ -177,10 +176,9 @@ namespace CyvaNix
         }
         public static char Int32ToUnicode(int value)
         {
-            Encoding Unicode = Encoding.Unicode;
             // Writes the int's four bytes in machine order and decodes them as UTF-16; on
             // little-endian machines the first char is the low 16 bits, e.g. 65 gives 'A'.
-            String unicodeString = Unicode.GetString(BitConverter.GetBytes(value));
+            String unicodeString = Encoding.Unicode.GetString(BitConverter.GetBytes(value));
             return unicodeString[0];
         }
     }
