@@ -232,13 +232,13 @@ namespace MaterialLibraryCOM
         public MaterialValue GetMaterialScrapValue(long materialID)
         {
             MaterialValueHandler handler = new MaterialValueHandler();
-            return handler.GetLatest(materialID, (int)MaterialHandler.ScrapValueTypes.ScrapValue);
+            return handler.GetLatest(materialID, (long)MaterialHandler.ScrapValueTypes.ScrapValue);
         }
 
         public MaterialValue GetMaterialAverageCost(long materialID)
         {
             MaterialValueHandler handler = new MaterialValueHandler();
-            return handler.GetLatest(materialID, (int)MaterialHandler.ScrapValueTypes.AverageCost);
+            return handler.GetLatest(materialID, (long)MaterialHandler.ScrapValueTypes.AverageCost);
         }
 
         public long UpdateMaterialScrapValue(long MaterialValueID, long MaterialID, double Value)
